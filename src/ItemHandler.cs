@@ -1,0 +1,7 @@
+using UnityEngine;
+
+/// <summary>
+/// Holds no members; it only marks the GameObject it is attached to.
+/// </summary>
+public class ItemHandler : MonoBehaviour {
+}

@@ -1,0 +1,30 @@
+using UnityEngine;
+
+/// <summary>
+/// Element and attribute names shared by the score and stats XML read with XMLParser.
+/// </summary>
+public static class XMLTags {
+	
+	public const string xmlNameList = "lists";
+	
+	public const string xmlNamePlayer = "player";
+	public const string xmlNameScores = "scorelist";
+	public const string xmlNameTopScores = "topscore";
+	public const string xmlNameStats = "statslist";
+
+	public const string xmlAttributeBaseRank = "baserank";
+	
+	public const string xmlAttributePlayerRank = "playerrank";
+	public const string xmlAttributePlayerName = "name";
+
+	public const string xmlAttributeScore = "score";
+
+	public const string xmlAttributeGamesPlayed = "gamesplayed";
+	/// <summary>
+	/// Attribute holding when a score was played.
+	/// </summary>
+	public const string xmlAttributeTimestamp = "playedwhen";
+	
+	
+	
+}
