@@ -165,7 +165,7 @@ public class ItemArrayHandler : MonoBehaviour {
                 // landing on top of it.
                 _distanceOffset += items[iterator-1].positionAtDistance + maxDistanceDelta;
                 iterator = 0;
-                return items[iterator];
+                return items[iterator++];
             }
             else
                 return null;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using Common.UnityEngine.iOSTools;
 
 /*
  * Serves the intro-panel, executes game-launch procedures

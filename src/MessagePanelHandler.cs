@@ -81,13 +81,13 @@ public class MessagePanelHandler : MonoBehaviour {
 
 	public string panelHeader {
 		get { return headerText.Text; }
-		// The header is cut to maxBodyTextLength characters, while the body is set in full.
-		set { headerText.Text = value.Substring(0, Mathf.Min(value.Length, maxBodyTextLength)); }
+		set { headerText.Text = value; }
 	}
 	
 	public string panelBody {
 		get { return bodyText.Text; }
-		set { bodyText.Text = value; }
+		// The body is cut to maxBodyTextLength characters, while the header is set in full.
+		set { bodyText.Text = value.Substring(0, Mathf.Min(value.Length, maxBodyTextLength)); }
 	}
 
     public buttonId lastButtonPressed { get { return _lastButtonPressed; }}

@@ -54,17 +54,17 @@ public class ScoreList : List<ScoreEntry> {
 	}
 
 	public void AppendCopyAndTrim(ScoreEntry srcentry) {
-		// Inserts ahead of the last entry, then trims to ScoreListLength and re-sorts, so a weak
-		// new score can end up trimmed.
+		// Inserts ahead of the last entry, re-sorts, then trims to ScoreListLength, so the lowest
+		// score is the one that goes.
 		int newindex = this.Count - 1;
 		if(newindex < 0)
 			newindex = 0;
 		if(newindex < maxCount) {
 			ScoreEntry	tmp = new ScoreEntry(srcentry);
 			Insert(newindex,tmp);
+			this.Sort();
 			if(this.Count > ScoreListLength)
 				RemoveAt(this.Count-1);
-			this.Sort();
 		}
 	}
 	
