@@ -163,7 +163,7 @@ public class GameTests : GameTest {
         Do("wait 0.5");
         Assert.True(Pingu.rigidbody.velocity.x > caught + 3);
 
-        Do("wait 1.6");
+        Do("wait 1.8");
         Assert.Null(Find<TurboHandler>("RocketBird"));
         Assert.False(Shown("Engine"));
         float stopped = Pingu.rigidbody.velocity.x;

@@ -83,7 +83,6 @@ namespace GoogleMobileAds.Api
 
         public void LoadAd(AdRequest request) { Client.LoadAd(request); }
         public void Show() { Client.ShowBannerView(); }
-        public void Hide() { Client.HideBannerView(); }
         public void Destroy() { Client.DestroyBannerView(); }
     }
 

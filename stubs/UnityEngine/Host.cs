@@ -9,8 +9,8 @@ using System.Threading;
 namespace UnityEngine {
 
 public static class Host {
-    public const float FrameTime = 0.02f;
-    public static readonly Vector3 Gravity = new Vector3(0, -9.81f, 0);
+    internal const float FrameTime = 0.02f;
+    internal static readonly Vector3 Gravity = new Vector3(0, -9.81f, 0);
     public static readonly List<string> errors = new List<string>();
     public static bool quit;
 

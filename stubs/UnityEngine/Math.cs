@@ -14,7 +14,6 @@ public struct Vector2 {
 public struct Vector3 {
     public float x, y, z;
     public Vector3(float x, float y, float z) { this.x = x; this.y = y; this.z = z; }
-    public Vector3(float x, float y) : this(x, y, 0) {}
 
     public static Vector3 zero { get { return new Vector3(0, 0, 0); } }
     public static Vector3 one { get { return new Vector3(1, 1, 1); } }
@@ -76,7 +75,6 @@ public struct Color {
     public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
     public Color(float r, float g, float b) : this(r, g, b, 1) {}
     public static Color white { get { return new Color(1, 1, 1); } }
-    public override string ToString() { return string.Format("RGBA({0:F2}, {1:F2}, {2:F2}, {3:F2})", r, g, b, a); }
 }
 
 public struct Bounds {
@@ -88,14 +86,13 @@ public static class Mathf {
     public const float Deg2Rad = (float) Math.PI / 180, Rad2Deg = 180 / (float) Math.PI;
     public static float Abs(float f) { return Math.Abs(f); }
     public static int Min(int a, int b) { return Math.Min(a, b); }
-    public static float Max(float a, float b) { return Math.Max(a, b); }
     public static float Clamp(float v, float min, float max) { return Math.Max(min, Math.Min(max, v)); }
 }
 
 public static class Random {
     internal static System.Random source = new System.Random();
     public static int Range(int min, int max) { return min < max ? source.Next(min, max) : min; }
-    public static float Range(float min, float max) { return min + (float) source.NextDouble() * (max - min); }
+    public static float Range(float min, float max) { return min + (float) (source.Next() / (double) (int.MaxValue - 1)) * (max - min); }
 }
 
 //---------------------------------------------------------------

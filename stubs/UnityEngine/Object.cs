@@ -87,7 +87,7 @@ public class Object {
                 Object mapped;
                 if(v is Object && map.TryGetValue((Object) v, out mapped)) {
                     f.SetValue(o, mapped);
-                } else if(v is IList && !(v is Array && !typeof(Object).IsAssignableFrom(v.GetType().GetElementType()))) {
+                } else if(v is IList && (!(v is Array) || typeof(Object).IsAssignableFrom(v.GetType().GetElementType()))) {
                     // lists and arrays of objects are copied, so the copy never shares them
                     IList src = (IList) v, copy = (v is Array) ? (IList) ((Array) v).Clone() : (IList) Activator.CreateInstance(v.GetType());
                     for(int i = 0; i < src.Count; i++) {
