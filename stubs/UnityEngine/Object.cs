@@ -54,7 +54,7 @@ public class Object {
         foreach(Component c in copy.components) c.name = copy.name;
         foreach(Object c in map.Values)
             if(c is Component && !(c is Transform)) Remap(c, map);
-        if(!Host.building) Host.Activate(copy, true);
+        if(!Host.building && copy.activeSelf) Host.Activate(copy, true);
         return (original is GameObject) ? copy : map[original];
     }
 
