@@ -126,7 +126,7 @@ public class Camera : Behaviour {
     public float orthographicSize = 5;
     public float aspect { get { return (float) Screen.width / Screen.height; } }
 
-    public static Camera main { get { foreach(GameObject g in Host.objects) { Camera c = g.GetComponent<Camera>(); if(c && c.enabled && g.activeInHierarchy) return c; } return null; } }
+    public static Camera main { get { foreach(Camera c in FindObjectsOfType(typeof(Camera))) if(c.enabled) return c; return null; } }
     public static Camera current { get { return main; } }
 
     public Vector3 WorldToScreenPoint(Vector3 p) {

@@ -103,13 +103,7 @@ public static class Host {
         }
     }
 
-    static List<MonoBehaviour> Scripts() {
-        var all = new List<MonoBehaviour>();
-        foreach(GameObject g in objects.ToArray())
-            if(g.activeInHierarchy)
-                foreach(Component c in g.components) if(c is MonoBehaviour) all.Add((MonoBehaviour) c);
-        return all;
-    }
+    static Object[] Scripts() { return Object.FindObjectsOfType(typeof(MonoBehaviour)); }
 
     static bool IsRunning(MonoBehaviour b) { return b && b.enabled && b.awake && b.gameObject.activeInHierarchy; }
 
