@@ -108,9 +108,9 @@ public class ItemArrayHandler : MonoBehaviour {
 					}
 				}
 				// The average spacing is the last distance over the count, e.g. last item at 400
-				// with 20 items gives 20. A header of 0 makes i - 1 equal -1 and this index
-				// throws.
-				maxDistanceDelta = items[i-1].positionAtDistance / iNum;
+				// with 20 items gives 20. A header of 0 or a missing last line keeps the spacing.
+				if(i > 0 && items[i-1] != null)
+					maxDistanceDelta = items[i-1].positionAtDistance / iNum;
 			}
 			else {
 				Debug.Log("LevelCreation: error in level-description header...");

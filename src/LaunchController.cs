@@ -235,7 +235,7 @@ public class LaunchController : MonoBehaviour {
 
 	public void OnExit () {
         Debug.Log("User pressed exit/escape and accepted prompt on main panel, exiting...");
-        Camera.current.enabled = false;
+        Camera.main.enabled = false;
         Application.Quit();
 	}
 

@@ -29,9 +29,13 @@ public class MobileAdsHandler : MonoBehaviour {
     MonoBehaviour interstitialOwner;
 
     public void Awake() {
-        // The Android ad units are always used; the iOS constants are never picked here.
+#if UNITY_IOS
+        adUnitBanner = AdUnit_Banner_iOS;
+        adUnitInterstitial = AdUnit_Interstitial_iOS;
+#else
         adUnitBanner = AdUnit_Banner_Android;
         adUnitInterstitial = AdUnit_Interstitial_Android;
+#endif
     }
 
     public void OnEnable() {
@@ -79,11 +83,12 @@ public class MobileAdsHandler : MonoBehaviour {
     }
 
     public bool ShowInterstitial(MonoBehaviour owner) {
-        // Debug builds skip the enabled, loaded and interval checks and show every time.
-        if (Debug.isDebugBuild 
+        // Debug builds skip the enabled, loaded and interval checks and show every time one was
+        // requested.
+        if (interstitial != null && (Debug.isDebugBuild 
             || (enableInterstitial
                 && interstitial.IsLoaded ()			    
-                && Time.realtimeSinceStartup > lastInterstitialTimeStamp + minInterstitialInterval)) {
+                && Time.realtimeSinceStartup > lastInterstitialTimeStamp + minInterstitialInterval))) {
 			interstitial.Show ();
             lastInterstitialTimeStamp = Time.realtimeSinceStartup;
             interstitialOwner = owner;
@@ -97,7 +102,8 @@ public class MobileAdsHandler : MonoBehaviour {
     
     // Initiate a request to load an ad.
     public void RequestBanner() {		
-        // Each call makes a new BannerView and does not destroy the one it replaces.
+        // Each call makes a new BannerView and destroys the one it replaces.
+        if (bannerView != null) bannerView.Destroy ();
         bannerView = new BannerView(adUnitBanner, AdSize.SmartBanner, AdPosition.Top);
 
         // Register for ad events.

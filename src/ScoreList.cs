@@ -103,7 +103,7 @@ public class ScoreList : List<ScoreEntry> {
 	public string ToXML(string groupname) {
 		string strout =	"<?xml version=\"1.0\" encoding=\"UTF-8\"?>\n" +
 						"<lists>\n";
-		strout +=		"\t<" + groupname + " baserank=\"" + baseRank + "\"/>\n";
+		strout +=		"\t<" + groupname + " baserank=\"" + baseRank + "\">\n";
 		foreach(ScoreEntry se in this) {
 			strout +=	"\t\t<player name=\"" + se.playerName +"\"" +
 						" score=\"" + se.score + "\"" +

@@ -201,8 +201,9 @@ public class ScorePanelHandler: MonoBehaviour {
 		int visualRank = rank + 1;
         if(visualRank > 0 && scoreScrollList.Count > 0) {
 			int scorePos = Mathf.Min(scoreScrollList.Count - 1,visualRank - 1);
-			// The scroll position assumes about 6 rows visible: row 10 of 26 gives 10/20 = 0.5.
-			scoreScrollList.ScrollPosition = Mathf.Clamp(scorePos / (scoreScrollList.Count - 6.0f),0f,1f);
+			// The scroll position assumes about 6 rows visible: row 10 of 26 gives 10/20 = 0.5; the
+			// first row is always at the top.
+			scoreScrollList.ScrollPosition = (scorePos == 0)?(0f):(Mathf.Clamp(scorePos / (scoreScrollList.Count - 6.0f),0f,1f));
 			scoreScrollList.SetSelectedItem(scorePos);
 			if(scoreScrollList.SelectedItem!=null)
 		    	(scoreScrollList.SelectedItem as IUIObject).gameObject.GetComponent<ScoreListEntryHandler>().highlight = true;
@@ -360,8 +361,13 @@ public class ScorePanelHandler: MonoBehaviour {
 			StopCoroutine("OnlineFetcher");
 			// Coroutines are started by name so they can be stopped by name here.
 			StopCoroutine("KillOnlineFetcher");
-			if(_gameScore.isConnecting)
+			// A fetch still connecting is dropped with the coroutine that waits on it, and the list
+			// it locked is unlocked.
+			if(_gameScore.isConnecting) {
+				StopCoroutine("StartOnlineFetcherCoroutine");
 				_gameScore.HardKillWWWRequest();
+				Unlock();
+			}
 		}
 	}
     

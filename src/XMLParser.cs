@@ -5,7 +5,7 @@ using System.Collections.Generic;
 
 public class XMLParser{
 	
-	private const char spaceProtector = '_';
+	private const char spaceProtector = '\u001f';
 
     /// <summary>
     /// Returns null when the group tag is absent; otherwise one attribute dictionary per
@@ -16,9 +16,8 @@ public class XMLParser{
 		
         xmlstring = RemoveXMLHeaderTag(xmlstring);
         xmlstring = RemoveXMLDoctypeTag(xmlstring);
-        // Spaces inside quoted values become '_' so attributes can be split on spaces; the
-        // underscores are turned back into spaces when read, so real underscores in values also
-        // come back as spaces.
+        // Spaces inside quoted values become spaceProtector so attributes can be split on spaces;
+        // it is turned back into spaces when read.
         xmlstring = ProtectValueSpaces(xmlstring);
         xmlstring = RemoveGroupTag(xmlstring,groupname);
         if (xmlstring != null) {
@@ -77,17 +76,17 @@ public class XMLParser{
 			// split attributes
 			string attributesString = xmlstring.Substring(start,length);
 			attributesString = attributesString.Trim();
-			string[] attributesArray = attributesString.Split(" "[0]);
+			string[] attributesArray = attributesString.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
 			
 			// process each attribute
 			foreach (string attrib in attributesArray){
 				string attribString = attrib.ToString();
-				attribString = attribString.Replace('_',' ');
+				attribString = attribString.Replace(spaceProtector,' ');
 		
 				if (attribString != "/"){
-				// Each attribute needs key="value"; a value containing '=' is cut at it, and a
-				// missing '=' throws.
-				string[] attribPair = attribString.Split("="[0]);
+				// Each attribute needs key="value"; the value may hold '=', and a missing '='
+				// throws.
+				string[] attribPair = attribString.Split(new char[] {'='}, 2);
 					string key = attribPair[0].ToString();
 					string val = attribPair[1].ToString();
 				
@@ -110,9 +109,8 @@ public class XMLParser{
 			if (tagIdxStart > -1){
 				// Moves past the attribute name, '=' and opening quote.
 				tagIdxStart += attribute.Length + 2;
-				// The search for the closing quote starts one character on, so a one-character
-				// value is missed; an empty value returns string.Empty.
-				int tagIdxEnd = xmlstring.IndexOf("\"",tagIdxStart + 1);
+				// An empty value returns string.Empty.
+				int tagIdxEnd = xmlstring.IndexOf("\"",tagIdxStart);
 				
 				if (tagIdxEnd > tagIdxStart){
 					return xmlstring.Substring(tagIdxStart,tagIdxEnd - tagIdxStart);

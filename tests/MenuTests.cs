@@ -143,6 +143,12 @@ public class MenuTests : GameTest {
         Assert.Equal("LOCAL HIGHSCORE - CLASSIC", Text("ScoreHeader"));
         Do("key escape");
         Assert.True(Shown("MainMenuPanel"));
+
+        EternalFlame.adsHandler.autoRequestAds = false;
+        EternalFlame.adsHandler.OnDisable();
+        EternalFlame.adsHandler.OnEnable();
+        Do("press HighScoresButton", "press ScoreQuitButton");
+        Assert.True(Shown("MainMenuPanel"));
     }
 
     [Fact]

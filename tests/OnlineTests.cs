@@ -93,17 +93,31 @@ public class OnlineTests : GameTest {
         Assert.Equal("LOCAL HIGHSCORE - CLASSIC", Text("ScoreHeader"));
     }
 
-    [Fact]
-    public void SilentServerTimesOut() {
+    void StartSilentServer() {
         silent = new TcpListener(IPAddress.Loopback, 0);
         silent.Start();
         UseProxy(((IPEndPoint) silent.LocalEndpoint).Port);
+    }
+
+    [Fact]
+    public void SilentServerTimesOut() {
+        StartSilentServer();
         OpenOnlineScores("Ada");
         Do("wait 20");
         Assert.Equal("CONNECTING...", Text("ScoreHeader"));
         Do("wait 6");
         Assert.Contains("online request killed after 25 secs timeout", output.ToString());
         Assert.Equal("CONNECTION FAILED...", Text("MessageHeader"));
+    }
+
+    [Fact]
+    public void LevelSwitchDuringAFetchDropsItAndUnlocksTheList() {
+        StartSilentServer();
+        OpenOnlineScores("Ada");
+        Do("wait 1", "press EXTENDEDTab", "wait 1");
+        Assert.Equal("LOCAL HIGHSCORE - EXTENDED", Text("ScoreHeader"));
+        Assert.False(Shown("MessageHeader"));
+        Assert.True(Find<UIScrollList>("ScoreList").controlIsEnabled);
     }
 
     public override void Dispose() {

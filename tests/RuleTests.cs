@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Xml.Linq;
 using UnityEngine;
 using Xunit;
 
@@ -42,6 +44,11 @@ public class RuleTests : GameTest {
         Assert.Equal("Bo Bo", back[1].playerName);
         Assert.Equal(10, back[1].score);
         Assert.Null(new XMLParser().ParseString(xml, "scorelist", "player"));
+        Assert.Equal(2, XDocument.Parse(xml).Descendants("player").Count());
+
+        var spread = new XMLParser().ParseString("<lists><topscore>\n\t<player name=\"Cy\"\n\t\tscore=\"7\"  gamesplayed=\"1\"/>"
+                                               + "</topscore></lists>", "topscore", "player");
+        Assert.Equal("7", spread[0]["score"]);
 
         var bad = new[] { new Dictionary<string, string> { { "name", "Cy" }, { "score", "lots" }, { "gamesplayed", "1" } } };
         Assert.Throws<ArgumentException>(() => new ScoreList(bad, ScoreList.ScoreListLength));

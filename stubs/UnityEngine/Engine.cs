@@ -127,7 +127,6 @@ public class Camera : Behaviour {
     public float aspect { get { return (float) Screen.width / Screen.height; } }
 
     public static Camera main { get { foreach(Camera c in FindObjectsOfType(typeof(Camera))) if(c.enabled) return c; return null; } }
-    public static Camera current { get { return main; } }
 
     public Vector3 WorldToScreenPoint(Vector3 p) {
         Vector3 c = transform.position;
