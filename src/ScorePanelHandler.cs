@@ -37,7 +37,7 @@ public class ScorePanelHandler: MonoBehaviour {
 	private MessagePanelHandler     messagePanelCtrl;
 	private modeTag                 _mode;
 	private GameScore               _gameScore;
-	private int						initialGameGameLevelIndex;
+	private int						initialGameLevelIndex;
 	private int                     scrollListBaseRank	= 1;
 	private bool                    autoPushScore		= true;
 	private bool                    networkAccessFailed;
@@ -135,7 +135,7 @@ public class ScorePanelHandler: MonoBehaviour {
 				_gameScore.connectingIconPrefab = connectingIconPrefab;
 				// The level shown when the panel opened is kept so Quit can put the game back on
 				// it after browsing others.
-				initialGameGameLevelIndex	= _gameScore.gameLevelIndex;
+				initialGameLevelIndex	= _gameScore.gameLevelIndex;
 				displayedGameLevel			= _gameScore.gameLevelIndex;
 				mode 						= modeTag.Local;
 			} else {
@@ -439,7 +439,7 @@ public class ScorePanelHandler: MonoBehaviour {
 		displayedGameLevel	= 0;
 		// displayedGameLevel resets the buttons, then the game's level goes back to the one it had
 		// on opening.
-		_gameScore.gameLevelIndex	= initialGameGameLevelIndex;
+		_gameScore.gameLevelIndex	= initialGameLevelIndex;
 		masterCtrl.gameObject.SendMessage("OnScorePanelQuitPressed");
     }
     
