@@ -101,9 +101,9 @@ public class GameScore
     if(current.playerName.Length > NameLengthMax)
       current.playerName = current.playerName.Substring(0,NameLengthMax);
     // setup score list
-    _scoresLocal = new ScoreList(50);
-    _scoresOnline = new ScoreList(50);
-    _scoresOnlineTop = new ScoreList(50);
+    _scoresLocal = new ScoreList(ScoreList.ScoreListLength);
+    _scoresOnline = new ScoreList(ScoreList.ScoreListLength);
+    _scoresOnlineTop = new ScoreList(ScoreList.ScoreListLength);
     // select game mode, classic thru setter.
     gameLevelIndex = 0;
     // ensure local score availibilty

@@ -251,7 +251,7 @@ public class LaunchController : MonoBehaviour {
             eternalFlame.MusicFadeOut();
         }
         // Saved as 1 or 0 so the setting lasts across launches.
-        PlayerPrefs.SetInt("MusicEnabled", (eternalFlame.musicEnabled)?(1):(0));
+        PlayerPrefs.SetInt(PersistenceHandler.prefsKeyMusicEnabled, (eternalFlame.musicEnabled)?(1):(0));
     }
     
     public void OnTitlePanelPressed() {

@@ -87,7 +87,7 @@ public class ScorePanelHandler: MonoBehaviour {
 		
 		// Runs before any gameScore is set, so the mode setter does nothing here except set no
 		// header.
-		mode = 0;
+		mode = modeTag.Local;
 	    FadeLevelButtonsLabelsExcept(0);
 	}
 
