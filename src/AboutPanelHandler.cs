@@ -11,7 +11,7 @@ public class AboutPanelHandler : MonoBehaviour
   private void Awake()
   {
     // get our components
-    _panel = (UIPanel) gameObject.GetComponent<UIPanel>();
+    _panel = gameObject.GetComponent<UIPanel>();
     // check master controller
     if(masterCtrl == null)
     {

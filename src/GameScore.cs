@@ -509,12 +509,11 @@ public class GameScore
                 string tmp = XMLParser.GetGroupAttribute(onlineXml, "scorelist", "baserank");
                 if(!string.IsNullOrEmpty(tmp)) _scoresOnline.baseRank = int.Parse(tmp);
                 else _scoresOnline.baseRank = 1;
-                string tmp1 = XMLParser.GetGroupAttribute(onlineXml, "scorelist", "playerrank");
-                if(!string.IsNullOrEmpty(tmp1)) _scoresOnlinePlayerRank = int.Parse(tmp1);
+                tmp = XMLParser.GetGroupAttribute(onlineXml, "scorelist", "playerrank");
+                if(!string.IsNullOrEmpty(tmp)) _scoresOnlinePlayerRank = int.Parse(tmp);
                 else _scoresOnlinePlayerRank = -1;
                 _scoresOnlineValid = true;
               }
-              sonline = null;
               sonline = scoreParser.ParseString(onlineXml, "topscore", "player");
               if(sonline!= null)
               {

@@ -50,8 +50,8 @@ beware of obstacles blocking your path.
   private void Awake()
   {
     // get our components
-    _panel = (UIPanel) gameObject.GetComponent<UIPanel>();
-    subPanelCtrl = (UIPanelManager) gameObject.GetComponentInChildren<UIPanelManager>();
+    _panel = gameObject.GetComponent<UIPanel>();
+    subPanelCtrl = gameObject.GetComponentInChildren<UIPanelManager>();
     if(headerText == null || bodyText == null || headerTextExtended == null || bodyTextExtended == null)
       throw new Exception("PanelHandler: " + this.name + " setup contains errors");
     // check master controller

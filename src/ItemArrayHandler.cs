@@ -135,7 +135,7 @@ public class ItemArrayHandler : MonoBehaviour {
 		
 		for(int i=0; i<count; i++) {
 			items[i] = new Item();
-			items[i].type = (itemType) UnityEngine.Random.Range((int)0, itemPrefabs.Length);
+			items[i].type = (itemType) UnityEngine.Random.Range(0, itemPrefabs.Length);
 			items[i].positionAtHeight = UnityEngine.Random.Range(-maxHeightRange, maxHeightRange);
 			// The lower bound adds VALUE_MAX, so distances strictly grow by at least 0.2 per item.
 			items[i].positionAtDistance = UnityEngine.Random.Range(zPos + VALUE_MAX, zPos + maxDistanceDelta);
@@ -180,7 +180,7 @@ public class ItemArrayHandler : MonoBehaviour {
 		float zPos = 0.0f;
 		
 		for(int i=0; i<items.Length; i++) {
-			items[i].type = (itemType) UnityEngine.Random.Range((int)0, (int)ItemArrayHandler.itemType.ITEMTYPE_COUNT);
+			items[i].type = (itemType) UnityEngine.Random.Range(0, (int)itemType.ITEMTYPE_COUNT);
 			items[i].positionAtHeight = UnityEngine.Random.Range(-maxHeightRange, maxHeightRange);
 			items[i].positionAtDistance = UnityEngine.Random.Range(zPos, zPos + maxDistanceDelta);
 			items[i].value = UnityEngine.Random.Range(VALUE_MIN, VALUE_MAX);

@@ -80,15 +80,14 @@ public class XMLParser{
 			
 			// process each attribute
 			foreach (string attrib in attributesArray){
-				string attribString = attrib.ToString();
-				attribString = attribString.Replace(spaceProtector,' ');
+				string attribString = attrib.Replace(spaceProtector,' ');
 		
 				if (attribString != "/"){
 				// Each attribute needs key="value"; the value may hold '=', and a missing '='
 				// throws.
 				string[] attribPair = attribString.Split(new char[] {'='}, 2);
-					string key = attribPair[0].ToString();
-					string val = attribPair[1].ToString();
+					string key = attribPair[0];
+					string val = attribPair[1];
 				
 					attributesdic[key] = val.Substring(1,val.Length - 2); // trim quotes
 					}
@@ -122,13 +121,12 @@ public class XMLParser{
 
     static string ProtectValueSpaces(string xmlstring) {
         char[] xmlCharArray = xmlstring.ToCharArray();
-		xmlstring = null;
 
         bool isInValue = false;
 
         for (int i = 0; i < xmlCharArray.Length; i++) {
 
-            if (xmlCharArray[i] == "\""[0]) {
+            if (xmlCharArray[i] == '\"') {
                 isInValue = !isInValue;
             }
 
